@@ -1,9 +1,61 @@
 using RWCustom;
 using System;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace FireLight.Hooks
 {
+    internal static class PlayerGraphicsHooks
+    {
+        public static ConditionalWeakTable<PlayerGraphics, PlayerGraphicsModule> modules;
+
+        public static void OnModsInit()
+        {
+            modules = new ConditionalWeakTable<PlayerGraphics, PlayerGraphicsModule>();
+            On.PlayerGraphics.ctor += PlayerGraphics_ctor;
+            On.PlayerGraphics.InitiateSprites += PlayerGraphics_InitiateSprites;
+            On.PlayerGraphics.DrawSprites += PlayerGraphics_DrawSprites;
+            On.PlayerGraphics.Update += PlayerGraphics_Update;
+            On.PlayerGraphics.AddToContainer += PlayerGraphics_AddToContainer;
+        }
+
+        private static void PlayerGraphics_ctor(On.PlayerGraphics.orig_ctor orig, PlayerGraphics self, PhysicalObject ow)
+        {
+            orig.Invoke(self, ow);
+            // Only a FireLight player, one that PlayerHooks gave a module, receives one.
+            if (!modules.TryGetValue(self, out var m) && PlayerHooks.modules.TryGetValue(self.player, out var playerModule))
+                modules.Add(self, new PlayerGraphicsModule(self));
+        }
+
+        private static void PlayerGraphics_InitiateSprites(On.PlayerGraphics.orig_InitiateSprites orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
+        {
+            orig.Invoke(self, sLeaser, rCam);
+            if (modules.TryGetValue(self, out var module))
+                module.InitSprites(sLeaser, rCam);
+        }
+
+        private static void PlayerGraphics_DrawSprites(On.PlayerGraphics.orig_DrawSprites orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
+        {
+            orig.Invoke(self, sLeaser, rCam, timeStacker, camPos);
+            if (modules.TryGetValue(self, out var module))
+                module.DrawSprites(sLeaser, rCam, timeStacker, camPos);
+        }
+
+        private static void PlayerGraphics_Update(On.PlayerGraphics.orig_Update orig, PlayerGraphics self)
+        {
+            orig.Invoke(self);
+            if (modules.TryGetValue(self, out var module))
+                module.Update();
+        }
+
+        private static void PlayerGraphics_AddToContainer(On.PlayerGraphics.orig_AddToContainer orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
+        {
+            orig.Invoke(self, sLeaser, rCam, newContatiner);
+            if (modules.TryGetValue(self, out var module))
+                module.AddToContainer(sLeaser, rCam, newContatiner);
+        }
+    }
+
     /// <summary>
     /// Per-PlayerGraphics state that adds the gill sprites and a glow light for the FireLight
     /// character. The weak reference keeps the graphics object collectable.

@@ -66,7 +66,7 @@ namespace FireLight.Hooks
                 else
                 {
                     craftCounter = 0;
-                    craftLocker = false;
+                    craftLocker &= UnityEngine.Input.GetKey(KeyCode.LeftControl);
                 }
                 // After more than 30 ticks held with at least 2 food, the two food pips are turned
                 // into a lantern that the player grabs.
