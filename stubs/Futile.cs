@@ -1,4 +1,4 @@
-// Stand-in for Futile, the sprite layer Rain World draws with; nothing is rendered, sprites only hold what is set.
+// Stand-in for Futile, Rain World's sprite layer: nothing is drawn, sprites hold what is set.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
-// Stand-in for MonoMod's generated On.* hooks. As a detour does, a hooked method runs its hooks around its body: the last
-// added runs outermost, each orig calls the next, the innermost orig is the body.
+// Stand-in for MonoMod's generated On.* hooks: the last hook added runs outermost, each orig calls the next, then the body.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -38,7 +38,14 @@ public class SoundID { public static SoundID HUD_Food_Meter_Deplete_Plop_A = new
 public struct WorldCoordinate { }
 public struct EntityID { public int number; }
 public struct RoomPalette { }
-public class World { }
+public class World { public AbstractRoom abstractRoom = new(); }
+
+public class AbstractRoom
+{
+    public Room realizedRoom;
+    public List<AbstractPhysicalObject> entities = new();
+    public void AddEntity(AbstractPhysicalObject ent) => entities.Add(ent);
+}
 public class PlacedObject { public class ConsumableObjectData { } }
 
 public class AbstractPhysicalObject
@@ -46,13 +53,14 @@ public class AbstractPhysicalObject
     public AbstractObjectType type;
     public PhysicalObject realizedObject;
     public WorldCoordinate pos;
+    public World world;
 
     public AbstractPhysicalObject(World world, AbstractObjectType type, PhysicalObject realizedObject, WorldCoordinate pos, EntityID ID)
     {
-        this.type = type; this.realizedObject = realizedObject; this.pos = pos;
+        this.world = world; this.type = type; this.realizedObject = realizedObject; this.pos = pos;
     }
 
-    public void RealizeInRoom() => realizedObject = this is AbstractCreature c ? new Player(c, null) : type == AbstractObjectType.Lantern ? new Lantern(this) : null;
+    public void RealizeInRoom() => world.abstractRoom.realizedRoom.AddObject(realizedObject = this is AbstractCreature c ? new Player(c, null) : new Lantern(this));
 
     public class AbstractObjectType { public static AbstractObjectType Lantern = new(); }
 }
@@ -223,6 +231,7 @@ public class Room
 {
     public RainWorldGame game;
     public World world = new();
+    public AbstractRoom abstractRoom => world.abstractRoom;
     public List<UpdatableAndDeletable> updateList = new();
     public List<IDrawable> drawableObjects = new();
 
@@ -274,7 +283,7 @@ public class RoomCamera
     }
 }
 
-// The stand-in host's game: one room, one player of the given slugcat and food, one camera.
+// The stand-in host's game: one room, one player, one camera.
 public class RainWorldGame
 {
     public List<AbstractCreature> Players = new();
@@ -284,10 +293,10 @@ public class RainWorldGame
     public RainWorldGame(SlugcatStats.Name slugcat, int food)
     {
         var room = new Room { game = this };
-        var player = new AbstractCreature(room.world, GetNewID()) { state = new PlayerState { slugcatCharacter = slugcat, foodInStomach = food } };
+        var player = new AbstractCreature((room.abstractRoom.realizedRoom = room).world, GetNewID()) { state = new PlayerState { slugcatCharacter = slugcat, foodInStomach = food } };
         Players.Add(player);
+        room.abstractRoom.AddEntity(player);
         player.RealizeInRoom();
-        room.AddObject(player.realizedObject);
         var meter = new HUD.FoodMeter { player = (Player)player.realizedObject, showCount = food, quarterPipShower = new() { player = (Player)player.realizedObject } };
         cameras = new[] { new RoomCamera { room = room, hud = new HUD.HUD { foodMeter = meter } } };
     }

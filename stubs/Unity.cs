@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine, with Unity's semantics; the keys held are set in Input.held by the example or a test.
+// Stand-in for UnityEngine; the keys held are set in Input.held by the example or a test.
 using System;
 using System.Collections.Generic;
 

@@ -6,8 +6,7 @@ using UnityEngine;
 using Xunit;
 using static UnityEngine.KeyCode;
 
-// The plugin is set up once, as BepInEx and Rain World do, with OnModsInit raised twice (a second set of hooks would
-// act before the 30-tick thresholds); each test plays a game, one at a time, as a single class's tests run.
+// The plugin is set up once, OnModsInit raised twice as Rain World may; each test plays its own game, one at a time.
 public class JobTests
 {
     static JobTests()
@@ -61,7 +60,8 @@ public class JobTests
         Hold(1, LeftControl);
         Assert.Equal(2, player.FoodInStomach);
         Assert.IsType<AbstractFireLantern>(player.grasps[0].abstractPhysicalObject);
-        Assert.Contains(player.grasps[0], game.cameras[0].room.updateList);
+        Assert.Single(game.cameras[0].room.updateList, o => o == player.grasps[0]);
+        Assert.Contains(player.grasps[0].abstractPhysicalObject, game.cameras[0].room.abstractRoom.entities);
     }
 
     [Fact]

@@ -76,8 +76,8 @@ namespace FireLight.Hooks
                     player.SubtractFood(2);
 
                     var lantern = new AbstractFireLantern(player.room.world, null, player.abstractCreature.pos, player.room.game.GetNewID(),default,default,default);
+                    player.room.abstractRoom.AddEntity(lantern);
                     lantern.RealizeInRoom();
-                    player.room.AddObject(lantern.realizedObject);
                     player.SlugcatGrab(lantern.realizedObject, player.FreeHand());
 
                     craftCounter = 0;
