@@ -91,7 +91,7 @@ namespace FireLight.Hooks
             // then scaled into the element's UV rectangle.
             for (int i = mesh.vertices.Length - 1; i >= 0; i--)
             {
-                float v = (float)(i / 2) / (float)(mesh.vertices.Length / 2);
+                float v = (float)(i / 2) / (mesh.vertices.Length / 2);
                 Vector2 coord = new Vector2(v, i % 2);
                 coord.x = Mathf.Lerp(mesh.element.uvBottomLeft.x, mesh.element.uvTopRight.x, coord.x);
                 coord.y = Mathf.Lerp(mesh.element.uvBottomLeft.y, mesh.element.uvTopRight.y, coord.y);
@@ -235,7 +235,7 @@ namespace FireLight.Hooks
                 // The first half of the scales is offset left of the body and the second half
                 // right, with the index spread across a 90° fan.
                 int num3 = i % (this.scaleObjects.Length / 2);
-                float num4 = num2 / (float)(this.scaleObjects.Length / 2);
+                float num4 = num2 / (this.scaleObjects.Length / 2);
                 if (i >= this.scaleObjects.Length / 2)
                 {
                     num = 0f;
@@ -245,9 +245,9 @@ namespace FireLight.Hooks
                 {
                     vector.x -= 5f;
                 }
-                Vector2 v = Custom.rotateVectorDeg(Custom.DegToVec(0f), (float)num3 * num4 - num2 / 2f + num + 90f);
+                Vector2 v = Custom.rotateVectorDeg(Custom.DegToVec(0f), num3 * num4 - num2 / 2f + num + 90f);
                 float f = Custom.VecToDeg(pGraphics.lookDirection);
-                Vector2 v2 = Custom.rotateVectorDeg(Custom.DegToVec(0f), (float)num3 * num4 - num2 / 2f + num);
+                Vector2 v2 = Custom.rotateVectorDeg(Custom.DegToVec(0f), num3 * num4 - num2 / 2f + num);
                 Vector2 vector3 = Vector2.Lerp(v2, Custom.DirVec(vector2, vector), Mathf.Abs(f));
                 if (this.scalesPositions[i].y < 0.2f)
                 {
@@ -262,15 +262,11 @@ namespace FireLight.Hooks
                     Vector2 a2 = Custom.DirVec(this.scaleObjects[i].pos, vector4);
                     float num5 = Vector2.Distance(this.scaleObjects[i].pos, vector4);
                     float num6 = this.scaleObjects[i].length / 2f;
-                    BodyPart scaleObject = scaleObjects[i];
-                    scaleObject.pos += a2 * (num5 - num6);
-                    BodyPart scaleObject1 = scaleObjects[i];
-                    scaleObject1.vel += a2 * (num5 - num6);
+                    scaleObjects[i].pos += a2 * (num5 - num6);
+                    scaleObjects[i].vel += a2 * (num5 - num6);
                 }
-                BodyPart scaleObject2 = scaleObjects[i];
-                scaleObject2.vel += Vector2.ClampMagnitude(vector4 - scaleObjects[i].pos, 10f) / Mathf.Lerp(5f, 1.5f, rigor);
-                BodyPart scaleObject3 = scaleObjects[i];
-                scaleObject3.vel *= Mathf.Lerp(1, 0.8f, rigor);
+                scaleObjects[i].vel += Vector2.ClampMagnitude(vector4 - scaleObjects[i].pos, 10f) / Mathf.Lerp(5f, 1.5f, rigor);
+                scaleObjects[i].vel *= Mathf.Lerp(1, 0.8f, rigor);
                 // The scale is tied to the body point at its own length.
                 scaleObjects[i].ConnectToPoint(vector, scaleObjects[i].length, true, 0f, new Vector2(0, 0), 0f, 0.0f);
                 scaleObjects[i].Update();
