@@ -197,25 +197,25 @@ namespace FireLight.Hooks
             this.colored = true;
             this.graphic = 1;
             this.graphicHeight = Futile.atlasManager.GetElementWithName("LizardScaleA3").sourcePixelSize.y;
-            int num2 = 1;
-            this.scalesPositions = new Vector2[num2 * 2];
+            int pairCount = 1;
+            this.scalesPositions = new Vector2[pairCount * 2];
             this.scaleObjects = new PlayerGraphics.AxolotlScale[this.scalesPositions.Length];
             this.backwardsFactors = new float[this.scalesPositions.Length];
             float scaleSize = 0.1542603f;
-            float num3 = 0.1759363f;
-            for (int j = 0; j < num2; j++)
+            float backwardsFactor = 0.1759363f;
+            for (int j = 0; j < pairCount; j++)
             {
                 float y = 0.03570603f;
-                float d = 0.659981f;
-                float f = 0.9722961f;
-                float num4 = 0.3644831f;
+                float spread = 0.659981f;
+                float lengthFactor = 0.9722961f;
+                float pairBackwardsFactor = 0.3644831f;
                 for (int k = 0; k < 2; k++)
                 {
-                    this.scalesPositions[j * 2 + k] = new Vector2((k != 0) ? d : (-d), y);
+                    this.scalesPositions[j * 2 + k] = new Vector2((k != 0) ? spread : (-spread), y);
                     this.scaleObjects[j * 2 + k] = new PlayerGraphics.AxolotlScale(pGraphics);
-                    this.scaleObjects[j * 2 + k].length = Mathf.Lerp(2.5f, 15f, magnitude * f);
+                    this.scaleObjects[j * 2 + k].length = Mathf.Lerp(2.5f, 15f, magnitude * lengthFactor);
                     this.scaleObjects[j * 2 + k].width = Mathf.Lerp(0.65f, 1.2f, scaleSize * magnitude);
-                    this.backwardsFactors[j * 2 + k] = num3 * num4;
+                    this.backwardsFactors[j * 2 + k] = backwardsFactor * pairBackwardsFactor;
                 }
             }
             // With two scales and colored set to true, this gives 2*2 = 4 sprites, which matches
@@ -228,47 +228,45 @@ namespace FireLight.Hooks
         {
             for (int i = 0; i < this.scaleObjects.Length; i++)
             {
-                Vector2 vector = pGraphics.owner.bodyChunks[0].pos;
-                Vector2 vector2 = pGraphics.owner.bodyChunks[1].pos;
-                float num = 0f;
-                float num2 = 90f;
+                Vector2 rootPos = pGraphics.owner.bodyChunks[0].pos;
+                Vector2 lowerBodyPos = pGraphics.owner.bodyChunks[1].pos;
+                float fanAngle = 90f;
                 // The first half of the scales is offset left of the body and the second half
                 // right, with the index spread across a 90° fan.
-                int num3 = i % (this.scaleObjects.Length / 2);
-                float num4 = num2 / (this.scaleObjects.Length / 2);
+                int fanIndex = i % (this.scaleObjects.Length / 2);
+                float angleStep = fanAngle / (this.scaleObjects.Length / 2);
                 if (i >= this.scaleObjects.Length / 2)
                 {
-                    num = 0f;
-                    vector.x += 5f;
+                    rootPos.x += 5f;
                 }
                 else
                 {
-                    vector.x -= 5f;
+                    rootPos.x -= 5f;
                 }
-                Vector2 v = Custom.rotateVectorDeg(Custom.DegToVec(0f), num3 * num4 - num2 / 2f + num + 90f);
-                float f = Custom.VecToDeg(pGraphics.lookDirection);
-                Vector2 v2 = Custom.rotateVectorDeg(Custom.DegToVec(0f), num3 * num4 - num2 / 2f + num);
-                Vector2 vector3 = Vector2.Lerp(v2, Custom.DirVec(vector2, vector), Mathf.Abs(f));
+                Vector2 sideDir = Custom.rotateVectorDeg(Custom.DegToVec(0f), fanIndex * angleStep - fanAngle / 2f + 90f);
+                float lookAngle = Custom.VecToDeg(pGraphics.lookDirection);
+                Vector2 fanDir = Custom.rotateVectorDeg(Custom.DegToVec(0f), fanIndex * angleStep - fanAngle / 2f);
+                Vector2 dir = Vector2.Lerp(fanDir, Custom.DirVec(lowerBodyPos, rootPos), Mathf.Abs(lookAngle));
                 if (this.scalesPositions[i].y < 0.2f)
                 {
-                    vector3 -= v * Mathf.Pow(Mathf.InverseLerp(0.2f, 0f, this.scalesPositions[i].y), 2f) * 2f;
+                    dir -= sideDir * Mathf.Pow(Mathf.InverseLerp(0.2f, 0f, this.scalesPositions[i].y), 2f) * 2f;
                 }
-                vector3 = Vector2.Lerp(vector3, v2, Mathf.Pow(this.backwardsFactors[i], 1f)).normalized;
-                Vector2 vector4 = vector + vector3 * this.scaleObjects[i].length;
+                dir = Vector2.Lerp(dir, fanDir, Mathf.Pow(this.backwardsFactors[i], 1f)).normalized;
+                Vector2 target = rootPos + dir * this.scaleObjects[i].length;
                 // The scale is pulled back when it drifts more than half its length from the
                 // target, so it cannot trail far behind.
-                if (!Custom.DistLess(this.scaleObjects[i].pos, vector4, this.scaleObjects[i].length / 2f))
+                if (!Custom.DistLess(this.scaleObjects[i].pos, target, this.scaleObjects[i].length / 2f))
                 {
-                    Vector2 a2 = Custom.DirVec(this.scaleObjects[i].pos, vector4);
-                    float num5 = Vector2.Distance(this.scaleObjects[i].pos, vector4);
-                    float num6 = this.scaleObjects[i].length / 2f;
-                    scaleObjects[i].pos += a2 * (num5 - num6);
-                    scaleObjects[i].vel += a2 * (num5 - num6);
+                    Vector2 pullDir = Custom.DirVec(this.scaleObjects[i].pos, target);
+                    float distance = Vector2.Distance(this.scaleObjects[i].pos, target);
+                    float halfLength = this.scaleObjects[i].length / 2f;
+                    scaleObjects[i].pos += pullDir * (distance - halfLength);
+                    scaleObjects[i].vel += pullDir * (distance - halfLength);
                 }
-                scaleObjects[i].vel += Vector2.ClampMagnitude(vector4 - scaleObjects[i].pos, 10f) / Mathf.Lerp(5f, 1.5f, rigor);
+                scaleObjects[i].vel += Vector2.ClampMagnitude(target - scaleObjects[i].pos, 10f) / Mathf.Lerp(5f, 1.5f, rigor);
                 scaleObjects[i].vel *= Mathf.Lerp(1, 0.8f, rigor);
                 // The scale is tied to the body point at its own length.
-                scaleObjects[i].ConnectToPoint(vector, scaleObjects[i].length, true, 0f, new Vector2(0, 0), 0f, 0.0f);
+                scaleObjects[i].ConnectToPoint(rootPos, scaleObjects[i].length, true, 0f, new Vector2(0, 0), 0f, 0.0f);
                 scaleObjects[i].Update();
             }
         }
