@@ -23,7 +23,7 @@ namespace FireLight.Hooks
         {
             orig.Invoke(self, ow);
             // Only a FireLight player, one that PlayerHooks gave a module, receives one.
-            if (!modules.TryGetValue(self, out var m) && PlayerHooks.modules.TryGetValue(self.player, out var playerModule))
+            if (!modules.TryGetValue(self, out _) && PlayerHooks.modules.TryGetValue(self.player, out _))
                 modules.Add(self, new PlayerGraphicsModule(self));
         }
 
@@ -102,7 +102,7 @@ namespace FireLight.Hooks
             // each with a base sprite and a coloured overlay.
             startIndex = sLeaser.sprites.Length;
             gills = new FireLightGills(self, startIndex);
-            Array.Resize(ref sLeaser.sprites, startIndex + 4);
+            Array.Resize(ref sLeaser.sprites, startIndex + gills.numberOfSprites);
             gills.InitiateSprites(sLeaser, rCam);
 
             AddToContainer(sLeaser, rCam, null);

@@ -32,7 +32,7 @@ namespace FireLight.Hooks
             orig.Invoke(self, abstractCreature, world);
             // Only FireLight players receive a module, and the TryGetValue check stops a duplicate
             // Add from throwing.
-            if (!modules.TryGetValue(self, out var m) && self.slugcatStats.name == Plugin.FireLight)
+            if (!modules.TryGetValue(self, out _) && self.slugcatStats.name == Plugin.FireLight)
                 modules.Add(self, new PlayerModule(self));
         }
     }
