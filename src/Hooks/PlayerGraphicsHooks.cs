@@ -91,8 +91,8 @@ namespace FireLight.Hooks
             // then scaled into the element's UV rectangle.
             for (int i = mesh.vertices.Length - 1; i >= 0; i--)
             {
-                float v = (float)(i / 2) / (mesh.vertices.Length / 2);
-                Vector2 coord = new Vector2(v, i % 2);
+                float u = (float)(i / 2) / (mesh.vertices.Length / 2);
+                Vector2 coord = new Vector2(u, i % 2);
                 coord.x = Mathf.Lerp(mesh.element.uvBottomLeft.x, mesh.element.uvTopRight.x, coord.x);
                 coord.y = Mathf.Lerp(mesh.element.uvBottomLeft.y, mesh.element.uvTopRight.y, coord.y);
                 mesh.UVvertices[i] = coord;
