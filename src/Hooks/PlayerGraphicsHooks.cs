@@ -65,7 +65,7 @@ namespace FireLight.Hooks
         private FireLightGills gills;
         private LightSource light;
 
-        private System.WeakReference<PlayerGraphics> playerRef;
+        private System.WeakReference<PlayerGraphics> graphicsRef;
         /// <summary>
         /// The value stays at MaxValue until InitSprites runs, so AddToContainer skips the gills
         /// before they exist.
@@ -73,11 +73,11 @@ namespace FireLight.Hooks
         private int startIndex = int.MaxValue;
         public PlayerGraphicsModule(PlayerGraphics self)
         {
-            this.playerRef = new System.WeakReference<PlayerGraphics>(self);
+            this.graphicsRef = new System.WeakReference<PlayerGraphics>(self);
         }
         public void InitSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
         {
-            if (!playerRef.TryGetTarget(out var self)) return;
+            if (!graphicsRef.TryGetTarget(out var self)) return;
             #region tail
 
             // Sprite 2 is treated as the tail TriangleMesh, and its element is replaced before the
@@ -110,7 +110,7 @@ namespace FireLight.Hooks
 
         public void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
         {
-            if (!playerRef.TryGetTarget(out var self)) return;
+            if (!graphicsRef.TryGetTarget(out var self)) return;
             // Sprite 9 is forced to white, and the gills are positioned from this same sprite.
             sLeaser.sprites[9].color = Color.white;
             foreach (var sprite in sLeaser.sprites)
@@ -127,7 +127,7 @@ namespace FireLight.Hooks
         }
         public void Update()
         {
-            if (!playerRef.TryGetTarget(out var self)) return;
+            if (!graphicsRef.TryGetTarget(out var self)) return;
             // While HasLight is true, the light grows toward a radius of 200 and follows the body.
             // The else branch shrinks it and destroys it once the radius drops below 10.
             if (PlayerHooks.modules.TryGetValue(self.player,out var m) && m.HasLight)
